@@ -71,7 +71,7 @@ namespace CircuitGame
 		private void MissionSelect_Load(object sender, System.EventArgs e)
 		{
 			listBox1.Items.Clear();
-			System.IO.FileStream fs = new System.IO.FileStream("data\\mission-list.txt", System.IO.FileMode.Open, System.IO.FileAccess.Read);
+			System.IO.FileStream fs = new System.IO.FileStream("data/mission-list.txt", System.IO.FileMode.Open, System.IO.FileAccess.Read);
 			System.IO.StreamReader ss = new System.IO.StreamReader(fs);
 		
 			// The first line of the file is the mission count, followed by one name per line; a

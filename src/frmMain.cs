@@ -244,7 +244,7 @@ namespace CircuitGame
 			// 
 			this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
 			this.BackColor = System.Drawing.Color.FromArgb(((System.Byte)(193)), ((System.Byte)(193)), ((System.Byte)(193)));
-			this.ClientSize = new System.Drawing.Size(800, 597);
+			this.ClientSize = new System.Drawing.Size(992, 597);
 			this.Controls.Add(this.refPulseASPLOSION);
 			this.Controls.Add(this.cmdLevelSelect);
 			this.Controls.Add(this.refPulseP);
@@ -538,7 +538,7 @@ namespace CircuitGame
 			}
 
 			// load parts
-			FileStream fs = new FileStream("data\\part-list.txt", FileMode.Open, FileAccess.Read);
+			FileStream fs = new FileStream("data/part-list.txt", FileMode.Open, FileAccess.Read);
 			StreamReader sr = new StreamReader(fs);
 			// First line is the part count; exactly that many lines follow, one per part.
 			int count = int.Parse(sr.ReadLine());
@@ -660,7 +660,7 @@ namespace CircuitGame
 						case "win":
 							this.runTimer.Enabled = false;
 							MessageBox.Show("You win! =)");
-							picBack.Image = Image.FromFile("gfx\\missions\\" + startPic);
+							picBack.Image = Image.FromFile("gfx/missions/" + startPic);
 							this.picBack.Refresh();
 							for(int x=0;x<12;x++)
 							{
@@ -676,7 +676,7 @@ namespace CircuitGame
 						case "lose":
 							this.runTimer.Enabled = false;
 							MessageBox.Show("You lose. =(");
-							picBack.Image = Image.FromFile("gfx\\missions\\" + startPic);
+							picBack.Image = Image.FromFile("gfx/missions/" + startPic);
 							this.picBack.Refresh();
 							for(int x=0;x<12;x++)
 							{
@@ -697,7 +697,7 @@ namespace CircuitGame
 							this.runTimer.Enabled = true;
 							break;
 						case "img":
-							picBack.Image = Image.FromFile("gfx\\missions\\" + missionArg[i]);
+							picBack.Image = Image.FromFile("gfx/missions/" + missionArg[i]);
 							break;
 					}
 				}
@@ -731,10 +731,10 @@ namespace CircuitGame
 			this.missionPart = new Component(missionRef, -1, -1, true);
 			this.missionPart.drawLock = false;
 			this.CList.Add(this.missionPart);
-			FileStream fs = new FileStream("data\\missions\\mission-" + mission + ".txt", FileMode.Open, FileAccess.Read);
+			FileStream fs = new FileStream("data/missions/mission-" + mission + ".txt", FileMode.Open, FileAccess.Read);
 			StreamReader sr = new StreamReader(fs);
 			this.startPic = sr.ReadLine();
-			picBack.Image = Image.FromFile("gfx\\missions\\" + startPic);
+			picBack.Image = Image.FromFile("gfx/missions/" + startPic);
 			int value = int.Parse(sr.ReadLine());
 			char[] delim = {','};
 			char[] trim = {' '};
@@ -792,7 +792,7 @@ namespace CircuitGame
 
 		private void button2_Click(object sender, System.EventArgs e)
 		{//stop
-			picBack.Image = Image.FromFile("gfx\\missions\\" + startPic);
+			picBack.Image = Image.FromFile("gfx/missions/" + startPic);
 			this.picBack.Refresh();
 			for(int i=0;i<12;i++)
 			{

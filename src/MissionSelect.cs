@@ -82,6 +82,8 @@ namespace CircuitGame
 			{
 				listBox1.Items.Add(ss.ReadLine());
 			}
+			ss.Close();
+			fs.Close();
 			// Throws if the list is empty, so the file needs at least one mission.
 			listBox1.SelectedIndex = 0;	
 		}

@@ -595,7 +595,7 @@ namespace CircuitGame
 						// A pulse stepping off the 12 by 10 array is dropped.
 						if(x < 0 || x > 11 || y < 0 || y > 9)
 						{
-							next[ix, iy] = null;
+							grid[ix, iy] = null;
 						}
 						else
 						{
@@ -697,7 +697,9 @@ namespace CircuitGame
 							this.runTimer.Enabled = true;
 							break;
 						case "img":
+							Image shown = picBack.Image;
 							picBack.Image = Image.FromFile("gfx/missions/" + missionArg[i]);
+							shown.Dispose();
 							break;
 					}
 				}

@@ -147,6 +147,7 @@ namespace CircuitGame.Tests
 				Pulse[,] grid = (Pulse[,])Game.Field(form, "grid");
 				grid[2, 5] = new Pulse("R", PulseHeading.PulseHeadingValue.East);
 				grid[4, 5] = new Pulse("G", PulseHeading.PulseHeadingValue.West);
+				grid[5, 0] = new Pulse("P", PulseHeading.PulseHeadingValue.East);
 				grid[6, 0] = new Pulse("B", PulseHeading.PulseHeadingValue.North);
 				grid[7, 7] = new Pulse("K", PulseHeading.PulseHeadingValue.South);
 
@@ -155,7 +156,8 @@ namespace CircuitGame.Tests
 				grid = (Pulse[,])Game.Field(form, "grid");
 				Assert.Equal("OHNOES", grid[3, 5].desc);
 				Assert.Equal("K", grid[7, 8].desc);
-				Assert.Equal(2, grid.Cast<Pulse>().Count(p => p != null));
+				Assert.Equal("P", grid[6, 0].desc);
+				Assert.Equal(3, grid.Cast<Pulse>().Count(p => p != null));
 			}
 		}
 	}

@@ -137,7 +137,7 @@ namespace CircuitGame
 			this.cmdStart.Size = new System.Drawing.Size(72, 24);
 			this.cmdStart.TabIndex = 4;
 			this.cmdStart.Text = "Start";
-			this.cmdStart.Click += new System.EventHandler(this.button1_Click);
+			this.cmdStart.Click += new System.EventHandler(this.cmdStart_Click);
 			// 
 			// cmdStop
 			// 
@@ -147,7 +147,7 @@ namespace CircuitGame
 			this.cmdStop.Size = new System.Drawing.Size(72, 24);
 			this.cmdStop.TabIndex = 5;
 			this.cmdStop.Text = "Stop";
-			this.cmdStop.Click += new System.EventHandler(this.button2_Click);
+			this.cmdStop.Click += new System.EventHandler(this.cmdStop_Click);
 			// 
 			// refPulseR
 			// 
@@ -769,8 +769,8 @@ namespace CircuitGame
 			this.picMain.Refresh();
 		}
 
-		private void button1_Click(object sender, System.EventArgs e)
-		{ //start
+		private void cmdStart_Click(object sender, System.EventArgs e)
+		{
 			for(int i=0;i<12;i++)
 			{
 				for(int j=0;j<10;j++)
@@ -792,8 +792,8 @@ namespace CircuitGame
 			this.cmdStop.Enabled = true;
 		}
 
-		private void button2_Click(object sender, System.EventArgs e)
-		{//stop
+		private void cmdStop_Click(object sender, System.EventArgs e)
+		{
 			picBack.Image = Image.FromFile("gfx/missions/" + startPic);
 			this.picBack.Refresh();
 			for(int i=0;i<12;i++)

@@ -28,7 +28,7 @@ namespace CircuitGame.Tests
 		static Dialogs Run(frmMain form)
 		{
 			Dialogs dialogs = new Dialogs(form);
-			Game.Call(form, "button1_Click");
+			Game.Call(form, "cmdStart_Click");
 			for (int tick = 0; tick < 100 && Running(form); tick++)
 				Game.Call(form, "runTimer_Tick");
 			dialogs.Dispose();
@@ -76,10 +76,10 @@ namespace CircuitGame.Tests
 				Game.Drag(form, 6, 2, 4, 7);
 				Assert.Equal(new Point(6, 2), new Point(turn.x, turn.y));
 
-				Game.Call(form, "button1_Click");
+				Game.Call(form, "cmdStart_Click");
 				Game.Drag(form, 6, 2, 1, 1);
 				Assert.Equal(new Point(6, 2), new Point(turn.x, turn.y));
-				Game.Call(form, "button2_Click");
+				Game.Call(form, "cmdStop_Click");
 			}
 		}
 
@@ -106,10 +106,10 @@ namespace CircuitGame.Tests
 				Game.Choose(form, "twins");
 				Game.Drag(form, 6, 1, 2, 3);
 
-				Game.Call(form, "button1_Click");
+				Game.Call(form, "cmdStart_Click");
 				Game.Call(form, "runTimer_Tick");
 				Assert.Equal(Color.FromArgb(0xa0, 0x60, 0x40), LeftPicture(form));
-				Game.Call(form, "button2_Click");
+				Game.Call(form, "cmdStop_Click");
 
 				Dialogs dialogs = Run(form);
 
@@ -124,12 +124,12 @@ namespace CircuitGame.Tests
 			using (frmMain form = Game.Open())
 			{
 				Game.Choose(form, "twins");
-				Game.Call(form, "button1_Click");
+				Game.Call(form, "cmdStart_Click");
 				for (int tick = 0; tick < 4; tick++)
 					Game.Call(form, "runTimer_Tick");
 				Assert.Contains(((Pulse[,])Game.Field(form, "grid")).Cast<Pulse>(), p => p != null);
 
-				Game.Call(form, "button2_Click");
+				Game.Call(form, "cmdStop_Click");
 
 				Assert.All(((Pulse[,])Game.Field(form, "grid")).Cast<Pulse>(), p => Assert.Null(p));
 				Assert.False(Running(form));

@@ -8,8 +8,8 @@ namespace CircuitGame
 {
 	public class MissionSelect : System.Windows.Forms.Form
 	{
-		private System.Windows.Forms.ListBox listBox1;
-		private System.Windows.Forms.Button button1;
+		private System.Windows.Forms.ListBox lstMissions;
+		private System.Windows.Forms.Button cmdSelect;
 
 		private System.ComponentModel.Container components = null;
 
@@ -32,33 +32,33 @@ namespace CircuitGame
 		#region Windows Form Designer generated code
 		private void InitializeComponent()
 		{
-			this.listBox1 = new System.Windows.Forms.ListBox();
-			this.button1 = new System.Windows.Forms.Button();
+			this.lstMissions = new System.Windows.Forms.ListBox();
+			this.cmdSelect = new System.Windows.Forms.Button();
 			this.SuspendLayout();
 			// 
-			// listBox1
+			// lstMissions
 			// 
-			this.listBox1.Location = new System.Drawing.Point(8, 8);
-			this.listBox1.Name = "listBox1";
-			this.listBox1.Size = new System.Drawing.Size(320, 381);
-			this.listBox1.TabIndex = 0;
+			this.lstMissions.Location = new System.Drawing.Point(8, 8);
+			this.lstMissions.Name = "lstMissions";
+			this.lstMissions.Size = new System.Drawing.Size(320, 381);
+			this.lstMissions.TabIndex = 0;
 			// 
-			// button1
+			// cmdSelect
 			// 
-			this.button1.Location = new System.Drawing.Point(8, 392);
-			this.button1.Name = "button1";
-			this.button1.Size = new System.Drawing.Size(320, 24);
-			this.button1.TabIndex = 1;
-			this.button1.Text = "Select Mission";
-			this.button1.Click += new System.EventHandler(this.button1_Click);
+			this.cmdSelect.Location = new System.Drawing.Point(8, 392);
+			this.cmdSelect.Name = "cmdSelect";
+			this.cmdSelect.Size = new System.Drawing.Size(320, 24);
+			this.cmdSelect.TabIndex = 1;
+			this.cmdSelect.Text = "Select Mission";
+			this.cmdSelect.Click += new System.EventHandler(this.cmdSelect_Click);
 			// 
 			// MissionSelect
 			// 
 			this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
 			this.ClientSize = new System.Drawing.Size(336, 421);
 			this.Controls.AddRange(new System.Windows.Forms.Control[] {
-																		  this.button1,
-																		  this.listBox1});
+																		  this.cmdSelect,
+																		  this.lstMissions});
 			this.Name = "MissionSelect";
 			this.Text = "ruckingenur: puzzle";
 			this.Closing += new System.ComponentModel.CancelEventHandler(this.MissionSelect_Closing);
@@ -70,7 +70,7 @@ namespace CircuitGame
 
 		private void MissionSelect_Load(object sender, System.EventArgs e)
 		{
-			listBox1.Items.Clear();
+			lstMissions.Items.Clear();
 			System.IO.FileStream fs = new System.IO.FileStream("data/mission-list.txt", System.IO.FileMode.Open, System.IO.FileAccess.Read);
 			System.IO.StreamReader ss = new System.IO.StreamReader(fs);
 		
@@ -80,12 +80,12 @@ namespace CircuitGame
 
 			for(int i = 0; i < numMissions; i++)
 			{
-				listBox1.Items.Add(ss.ReadLine());
+				lstMissions.Items.Add(ss.ReadLine());
 			}
 			ss.Close();
 			fs.Close();
 			// Throws if the list is empty, so the file needs at least one mission.
-			listBox1.SelectedIndex = 0;	
+			lstMissions.SelectedIndex = 0;	
 		}
 
 		private void setCallback(frmMain form)
@@ -93,7 +93,7 @@ namespace CircuitGame
 			callback = form;
 		}
 
-		private void button1_Click(object sender, System.EventArgs e)
+		private void cmdSelect_Click(object sender, System.EventArgs e)
 		{
 			this.Close();
 		}
@@ -102,7 +102,7 @@ namespace CircuitGame
 		{
 			// Runs on every close, including the window's close box, and needs callback set
 			// beforehand or it throws.
-			callback.loadMissionValue = (string)listBox1.SelectedItem;			
+			callback.loadMissionValue = (string)lstMissions.SelectedItem;			
 		}
 	}
 }

@@ -41,8 +41,8 @@ namespace CircuitGame.Tests
 		{
 			using (new Dialogs(form, dialog =>
 			{
-				((ListBox)Field(dialog, "listBox1")).SelectedItem = mission;
-				((Button)Field(dialog, "button1")).PerformClick();
+				((ListBox)Field(dialog, "lstMissions")).SelectedItem = mission;
+				((Button)Field(dialog, "cmdSelect")).PerformClick();
 			}))
 				Call(form, "cmdLevelSelect_Click");
 		}

@@ -84,7 +84,7 @@ namespace CircuitGame
 							temp.head = PulseHeading.strToHeading(outputVals.Substring(numOnHere+1,1));
 							return temp;
 						case "S":
-							temp.desc = getAsterixValue(realInputs);
+							temp.desc = getSValue(realInputs);
 							temp.head = PulseHeading.strToHeading(outputVals.Substring(numOnHere+1,1));
 							return temp;
 						default:
@@ -121,7 +121,7 @@ namespace CircuitGame
 			return "X";
 		}
 
-		public string getAsterixValue(string realInputs)
+		public string getSValue(string realInputs)
 		{
 			for (int l1=0; l1 < realInputs.Length; l1++)
 			{
